@@ -59,7 +59,7 @@ namespace UnityEngine.Rendering.PostProcessing
             RenderTexture.ReleaseTemporary(foregroundTexture);
             foregroundTexture = context.GetScreenSpaceTemporaryRT(0, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 0, 0);
 
-            SetupCamera(context);
+            SetupCamera(context, foregroundTexture);
             // Renders the scene through the replacement shader into the foreground texture,
             // synchronously, before the outline passes.
             ReplacementCamera.Render();
@@ -85,7 +85,7 @@ namespace UnityEngine.Rendering.PostProcessing
         /// The camera is shared with HeatVisionRenderer through its static field, so only one
         /// hidden camera is created.
         /// </summary>
-        void SetupCamera(PostProcessRenderContext context)
+        internal static void SetupCamera(PostProcessRenderContext context, RenderTexture foregroundTexture)
         {
             if (ReplacementCamera == null && HeatVisionRenderer.ReplacementCamera != null)
             {
@@ -118,7 +118,7 @@ namespace UnityEngine.Rendering.PostProcessing
         /// Falls back to the built-in texture matching the parameter's default state when no
         /// texture is set.
         /// </summary>
-        Texture GetTextureFromParameter(TextureParameter textureParameter)
+        internal static Texture GetTextureFromParameter(TextureParameter textureParameter)
         {
             // Get the texture value, or replace it by the parameter default value is null
             Texture texture = textureParameter.value;

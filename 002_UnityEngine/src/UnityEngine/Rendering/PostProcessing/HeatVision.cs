@@ -61,4 +61,71 @@ namespace UnityEngine.Rendering.PostProcessing
         }
         #endregion
     }
+
+    [Preserve]
+    sealed class HeatVisionRenderer : PostProcessEffectRenderer<HeatVision>
+    {
+        #region Fields
+        RenderTexture foregroundTexture;
+        public static Camera ReplacementCamera;
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// The detail outlines read the depth and normals textures.
+        /// </summary>
+        public override DepthTextureMode GetCameraFlags()
+        {
+            return DepthTextureMode.Depth | DepthTextureMode.DepthNormals;
+        }
+
+        public override void Render(PostProcessRenderContext context)
+        {
+            // Outside play mode the image passes through unchanged and no replacement camera is
+            // created.
+            if (!Application.isPlaying)
+            {
+                RuntimeUtilities.BlitFullscreenTriangle(context.command, context.source, context.destination);
+                return;
+            }
+
+            context.command.BeginSample("HeatVision");
+
+            // Detached first so the camera does not hold the previous frame's texture while it is
+            // released; the texture is kept alive for one frame.
+            if (ReplacementCamera != null)
+            {
+                ReplacementCamera.targetTexture = null;
+            }
+
+            RenderTexture.ReleaseTemporary(foregroundTexture);
+            foregroundTexture = context.GetScreenSpaceTemporaryRT(0, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 0, 0);
+
+            // The one hidden camera is shared with HandDrawnRenderer, whichever renders first.
+            HandDrawnRenderer.SetupCamera(context, foregroundTexture);
+            ReplacementCamera.Render();
+
+            var sheet = context.propertySheets.Get(Shader.Find("Hidden/LanlaBex/ComicBook/HeatVision"));
+            sheet.properties.SetColor("_ForegroundColor", settings.ForegroundColor);
+            sheet.properties.SetColor("_ForegroundOutlineColor", settings.ForegroundOutlineColor);
+            sheet.properties.SetInt("_ForegroundOutlineThickness", settings.ForegroundOutlineThickness);
+            sheet.properties.SetColor("_BackgroundColor", settings.BackgroundColor);
+            sheet.properties.SetColor("_BackgroundOutlineColor", settings.BackgroundOutlineColor);
+            sheet.properties.SetFloat("_DetailOutlineThickness", settings.DetailOutlineThickness);
+            sheet.properties.SetFloat("_DetailOutlineDepthSensitivity", settings.DetailOutlineDepthSensitivity);
+            sheet.properties.SetFloat("_DetailOutlineNormalsSensitivity", settings.DetailOutlineNormalsSensitivity);
+            sheet.properties.SetColor("_WaveColor", settings.WaveColor);
+            sheet.properties.SetFloat("_WaveDistance", settings.WaveDistance);
+            sheet.properties.SetFloat("_WaveTrail", settings.WaveTrail);
+            sheet.properties.SetFloat("_HalftoneResolution", settings.HalftoneResolution);
+            sheet.properties.SetTexture("_Vizor", HandDrawnRenderer.GetTextureFromParameter(settings.Vizor));
+            sheet.properties.SetTexture("_ForegroundTex", foregroundTexture);
+            sheet.properties.SetFloat("_Width", context.width);
+            sheet.properties.SetFloat("_Height", context.height);
+
+            RuntimeUtilities.BlitFullscreenTriangle(context.command, context.source, context.destination, sheet, 0);
+            context.command.EndSample("HeatVision");
+        }
+        #endregion
+    }
 }
