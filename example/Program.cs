@@ -1,6 +1,7 @@
 // The start: plays the host's part for the comic book scripts. It builds a scene of three cameras
 // under a CameraSwitcher and a volume holding all six effects with both triggers, then steps one
-// frame of 0.1 s for each line of standard input, the line naming the keys held during that frame.
+// frame of 0.1 s for each line of standard input, the line naming the keys held during that frame,
+// and renders the volume's enabled effects on the active camera.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -23,7 +24,8 @@ handDrawn.enabled.value = heatVision.enabled.value = false;
 var volume = new GameObject("Volume").AddComponent<PostProcessVolume>();
 volume.profile = new PostProcessProfile
 {
-    settings = { new CMYKOffsetting(), new CMYKDepthOfField(), new CMYKMotionBlur(), new HalftoneBloom(), handDrawn, heatVision }
+    settings = { new CMYKOffsetting { OffsetIntensity = { value = 2f, overrideState = true } }, new CMYKDepthOfField(),
+        new CMYKMotionBlur { TimeScaleRelative = { value = true, overrideState = true } }, new HalftoneBloom(), handDrawn, heatVision }
 };
 
 // Filled as Unity's inspector fills serialized fields.
@@ -32,12 +34,17 @@ Serialize(handDrawnTrigger, "backgroundTextures", new[] { new Texture { name = "
 Serialize(handDrawnTrigger, "timeScaleMultiplier", 0.5f);
 Serialize(volume.gameObject.AddComponent<HeatVisionTrigger>(), "key", KeyCode.H);
 
+var layer = new PostProcessLayer(volume);
 for (int frame = 1; Console.ReadLine() is string line; frame++)
 {
     Host.Frame(0.1f, line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(key => Enum.Parse<KeyCode>(key, true)).ToArray());
-    Console.WriteLine($"frame {frame}: camera {switcher.Cameras.FindIndex(camera => camera.gameObject.activeSelf)}, " +
+    var active = switcher.Cameras.FindIndex(camera => camera.gameObject.activeSelf);
+    Console.WriteLine($"frame {frame}: camera {active}, " +
         $"time scale {Time.timeScale}, Hand Drawn {(handDrawn.enabled ? $"on ({handDrawn.Background.value})" : "off")}, " +
         $"Heat Vision {(heatVision.enabled ? $"on (wave at {heatVision.WaveDistance.value})" : "off")}");
+    foreach (var (effect, command) in layer.Render(switcher.Cameras[active], 1920, 1080))
+        foreach (var blits in command.blits.Where(blit => blit.sheet != null).GroupBy(blit => blit.sheet))
+            Console.WriteLine($"  {effect.GetType().Name} passes {string.Join(" ", blits.Select(blit => blit.pass))}: {blits.Key.properties}");
 }
 
 static void Serialize(object component, string field, object value) =>
