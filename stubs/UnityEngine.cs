@@ -148,7 +148,7 @@ namespace UnityEngine
     #endregion
 
     #region Input, time and platform
-    public enum KeyCode { None = 0, Space = 32, E = 101, H = 104, Q = 113 }
+    public enum KeyCode { Space = 32, E = 101, H = 104, Q = 113 }
 
     public static class Input
     {

@@ -14,7 +14,7 @@ public class ComponentTests
     public ComponentTests() => Host.Reset();
 
     // Fills a serialized field as Unity's inspector would.
-    internal static void Serialize(object component, string field, object value) =>
+    static void Serialize(object component, string field, object value) =>
         component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
 
     static PostProcessVolume Volume(params PostProcessEffectSettings[] effects)
