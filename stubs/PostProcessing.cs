@@ -64,6 +64,8 @@ namespace UnityEngine.Rendering.PostProcessing
         public virtual DepthTextureMode GetCameraFlags() => DepthTextureMode.None;
 
         public abstract void Render(PostProcessRenderContext context);
+
+        public virtual void Release() { }
     }
 
     public abstract class PostProcessEffectRenderer<T> : PostProcessEffectRenderer where T : PostProcessEffectSettings
@@ -114,14 +116,21 @@ namespace UnityEngine.Rendering.PostProcessing
         public static readonly Texture transparentTexture = new Texture { name = "Transparent" };
 
         public static void BlitFullscreenTriangle(CommandBuffer cmd, RenderTargetIdentifier source, RenderTargetIdentifier destination) =>
-            cmd.blits.Add(new BlitCommand(source.texture, destination.texture, null, 0));
+            Add(cmd, source, destination, null, 0);
 
         public static void BlitFullscreenTriangle(CommandBuffer cmd, RenderTargetIdentifier source, RenderTargetIdentifier destination,
             PropertySheet propertySheet, int pass)
         {
             if (pass < 0 || pass >= propertySheet.shader.passCount)
                 throw new ArgumentOutOfRangeException(nameof(pass), $"{propertySheet.shader} has no pass {pass}");
-            cmd.blits.Add(new BlitCommand(source.texture, destination.texture, propertySheet, pass));
+            Add(cmd, source, destination, propertySheet, pass);
+        }
+
+        static void Add(CommandBuffer cmd, RenderTargetIdentifier source, RenderTargetIdentifier destination, PropertySheet sheet, int pass)
+        {
+            if (source.texture is RenderTexture { released: true } || destination.texture is RenderTexture { released: true })
+                throw new InvalidOperationException("Blit of a released temporary texture");
+            cmd.blits.Add(new BlitCommand(source.texture, destination.texture, sheet, pass));
         }
     }
 

@@ -216,14 +216,19 @@ namespace UnityEngine
     public sealed class RenderTexture : Texture
     {
         public int width, height;
+        internal bool released;
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) =>
             new RenderTexture { width = width, height = height };
 
         /// <summary>
-        /// The stand-in keeps no pool, so there is nothing to hand back.
+        /// The stand-in keeps no pool: a released texture is only marked, and a later blit of it fails.
         /// </summary>
-        public static void ReleaseTemporary(RenderTexture temp) { }
+        public static void ReleaseTemporary(RenderTexture temp)
+        {
+            if (temp != null)
+                temp.released = true;
+        }
     }
 
     public sealed class Shader : Object

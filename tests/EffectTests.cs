@@ -80,7 +80,8 @@ public class EffectTests
         var sheet = blits[^1].sheet.properties;
         Assert.Equal(new Vector4(1f, 0.5f, 1f, 0.25f / (0.5f + 1e-5f)), sheet.GetVector("_Filter"));
         Assert.Same(blits[0].destination, sheet.GetTexture("_SourceTex"));
-        Assert.Equal(960, ((RenderTexture)blits[2].destination).width);
+        // Each level of the down chain halves the one before, and none is released before the up chain.
+        Assert.Equal(new[] { 960, 480, 240, 120 }, blits.Skip(2).Take(4).Select(blit => ((RenderTexture)blit.destination).width));
 
         // On a small screen the down chain stops before a side drops under 2 pixels.
         bloom.Debug.value = true;

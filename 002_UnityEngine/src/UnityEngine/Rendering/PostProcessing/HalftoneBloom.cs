@@ -115,9 +115,8 @@ namespace UnityEngine.Rendering.PostProcessing
                 if (height < 2 || width < 2)
                     break;
 
-                current = textures[level] = context.GetScreenSpaceTemporaryRT(0, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 0, 0);
+                current = textures[level] = RenderTexture.GetTemporary(width, height, 0, context.sourceFormat);
                 RuntimeUtilities.BlitFullscreenTriangle(context.command, last, current, sheet, BoxDownPass);
-                RenderTexture.ReleaseTemporary(last);
                 last = current;
             }
 
@@ -143,6 +142,12 @@ namespace UnityEngine.Rendering.PostProcessing
 
             RenderTexture.ReleaseTemporary(last);
             context.command.EndSample("HalftoneBloom");
+        }
+
+        public override void Release()
+        {
+            RenderTexture.ReleaseTemporary(originalTexture);
+            originalTexture = null;
         }
         #endregion
     }

@@ -81,6 +81,17 @@ namespace UnityEngine.Rendering.PostProcessing
             context.command.EndSample("HandDrawn");
         }
 
+        public override void Release()
+        {
+            if (ReplacementCamera != null)
+            {
+                ReplacementCamera.targetTexture = null;
+            }
+
+            RenderTexture.ReleaseTemporary(foregroundTexture);
+            foregroundTexture = null;
+        }
+
         /// <summary>
         /// The camera is shared with HeatVisionRenderer through its static field, so only one
         /// hidden camera is created.

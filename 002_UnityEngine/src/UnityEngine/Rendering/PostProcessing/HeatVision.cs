@@ -126,6 +126,17 @@ namespace UnityEngine.Rendering.PostProcessing
             RuntimeUtilities.BlitFullscreenTriangle(context.command, context.source, context.destination, sheet, 0);
             context.command.EndSample("HeatVision");
         }
+
+        public override void Release()
+        {
+            if (ReplacementCamera != null)
+            {
+                ReplacementCamera.targetTexture = null;
+            }
+
+            RenderTexture.ReleaseTemporary(foregroundTexture);
+            foregroundTexture = null;
+        }
         #endregion
     }
 }
