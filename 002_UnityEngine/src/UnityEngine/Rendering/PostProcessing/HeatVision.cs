@@ -91,14 +91,8 @@ namespace UnityEngine.Rendering.PostProcessing
 
             context.command.BeginSample("HeatVision");
 
-            // Detached first so the camera does not hold the previous frame's texture while it is
-            // released; the texture is kept alive for one frame.
-            if (ReplacementCamera != null)
-            {
-                ReplacementCamera.targetTexture = null;
-            }
-
-            RenderTexture.ReleaseTemporary(foregroundTexture);
+            // The previous frame's texture is kept alive until now.
+            Release();
             foregroundTexture = context.GetScreenSpaceTemporaryRT(0, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 0, 0);
 
             // The one hidden camera is shared with HandDrawnRenderer, whichever renders first.
@@ -129,6 +123,7 @@ namespace UnityEngine.Rendering.PostProcessing
 
         public override void Release()
         {
+            // Detached first so the camera does not hold the texture while it is released.
             if (ReplacementCamera != null)
             {
                 ReplacementCamera.targetTexture = null;
