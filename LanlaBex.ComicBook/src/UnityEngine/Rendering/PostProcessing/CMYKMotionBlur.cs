@@ -22,7 +22,7 @@ namespace UnityEngine.Rendering.PostProcessing
         public FloatParameter OffsetMax = new FloatParameter { value = 10 };
         #endregion
 
-        #region Properties
+        #region Methods
         public override bool IsEnabledAndSupported(PostProcessRenderContext context)
         {
             // Also skipped in stereo rendering and where motion vectors or an RGHalf format are
