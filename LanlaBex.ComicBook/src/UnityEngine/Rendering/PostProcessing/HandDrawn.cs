@@ -47,16 +47,9 @@ namespace UnityEngine.Rendering.PostProcessing
 
             context.command.BeginSample("HandDrawn");
 
-            // Detached first so the camera does not hold the previous frame's texture while it is
-            // released.
-            if (ReplacementCamera != null)
-            {
-                ReplacementCamera.targetTexture = null;
-            }
-
             // The previous frame's foreground texture is released here rather than after the
             // blits, so it is alive for one frame.
-            RenderTexture.ReleaseTemporary(foregroundTexture);
+            Release();
             foregroundTexture = context.GetScreenSpaceTemporaryRT(0, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 0, 0);
 
             SetupCamera(context, foregroundTexture);
@@ -83,6 +76,8 @@ namespace UnityEngine.Rendering.PostProcessing
 
         public override void Release()
         {
+            // Detached first so the camera does not hold the previous frame's texture while it is
+            // released.
             if (ReplacementCamera != null)
             {
                 ReplacementCamera.targetTexture = null;
